@@ -31,7 +31,7 @@ public class UVPaint : MonoBehaviour {
 	static RenderTexture depth_Texture;
 	static Matrix4x4 texMatrix;
 	static Texture2D ug;
-	static float Normalized_Deep_Alpha;
+	static float Normalized_Deep_Alpha = 0.5f;
 
 	static bool ColorStarted;
 	static bool AlphaStarted;
@@ -881,7 +881,7 @@ CommonSet ();
 	projector.material = GetMaterialRestore ();			
 	
 	if(projector.material.HasProperty("_DeepAngle")) projector.material.SetFloat ("_DeepAngle", Normalized_Deep_Alpha);
-	projector.material.color = new Vector4 (1f, 1f, 1f, Decal_Color.a * Normalized_Alpha);
+	projector.material.color = new Vector4 (1f, 1f, 1f, Decal_Color.a);
 
 	newcam.orthographicSize = projector.orthographicSize;//	by size
 	
@@ -1127,11 +1127,6 @@ projector.material = GetMaterial (is_TwoSided);
 
 if(projector.material.HasProperty("_DeepAngle")) projector.material.SetFloat ("_DeepAngle", Normalized_Deep_Alpha);
 
-// Alpha is multiplied again here on top of any folding done by DecalColor or NormalizedAlpha, so
-// when both options are passed the stored alpha is scaled by Normalized_Alpha twice. Example: a =
-// 0.8 with alpha 0.5 gives 0.4 from the option calls, then 0.2 here.
-Decal_Color.a = Decal_Color.a * Normalized_Alpha;
-
 projector.material.color = Decal_Color;
 
 
@@ -1352,7 +1347,7 @@ Reset_All_Options ();
 
 /// <summary>
 /// Options live in static fields, so they must be reset after each call or they leak into the next
-/// one. This does not clear ColorStarted or AlphaStarted, which stay true once set.
+/// one.
 /// </summary>
 static void Reset_All_Options ()
 {
@@ -1364,6 +1359,8 @@ Normalized_Alpha = 1;
 Shader_Property_Name = "_MainTex";
 Edit_As_SharedMaterial = false;
 Normalized_Deep_Alpha = 0.5f;
+ColorStarted = false;
+AlphaStarted = false;
 }
 //-------------options
 static UVPaint_Options option = new UVPaint_Options ();
@@ -1401,9 +1398,7 @@ static bool Edit_As_SharedMaterial = false;
 	public static UVPaint_Options NormalizedAlpha (float Value) 
 	{
 		AlphaStarted = true;
-		if (ColorStarted) {
-			Decal_Color.a = Decal_Color.a * Value;
-		}
+		Decal_Color.a = Decal_Color.a * Value;
 		Normalized_Alpha = Value; return option;
 	}
 #endregion
