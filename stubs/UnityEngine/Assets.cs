@@ -19,7 +19,6 @@ namespace UnityEngine
 		public void SetTexture (string name, Texture value) { values[name] = value; }
 		public Texture GetTexture (string name) => values.TryGetValue (name, out object t) ? (Texture)t : null;
 		public void SetFloat (string name, float value) { values[name] = value; }
-		public float GetFloat (string name) => values.TryGetValue (name, out object f) ? (float)f : 0f;
 		// True for what its shader declares and what was set on it.
 		public bool HasProperty (string name) => values.ContainsKey (name) || shader && shader.properties.Contains (name);
 	}

@@ -3,7 +3,7 @@
 using System;
 namespace UnityEngine
 {
-	public enum Space { World, Self }
+	public enum Space { World }
 	public enum PrimitiveType { Cube, Quad }
 	public enum RenderTextureFormat { Default, Depth }
 	public enum TextureFormat { ARGB32 }
@@ -59,7 +59,6 @@ namespace UnityEngine
 		}
 		// The engine turns about z first, then x, then y.
 		public static Quaternion Euler (Vector3 euler) => AngleAxis (euler.y, Vector3.up) * AngleAxis (euler.x, new Vector3 (1f, 0f, 0f)) * AngleAxis (euler.z, Vector3.forward);
-		public static Quaternion Euler (float x, float y, float z) => Euler (new Vector3 (x, y, z));
 		public static Quaternion LookRotation (Vector3 forward)
 		{
 			Vector3 z = forward.normalized;

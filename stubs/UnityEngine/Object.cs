@@ -120,7 +120,7 @@ namespace UnityEngine
 		}
 		// Setting it turns the object to look along it.
 		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation (value); }
-		public void Translate (Vector3 translation, Space relativeTo) { position += relativeTo == Space.World ? translation : rotation * translation; }
+		public void Translate (Vector3 translation, Space relativeTo) { position += translation; }
 		public void Rotate (Vector3 eulers) { localRotation = localRotation * Quaternion.Euler (eulers); }
 		public bool IsChildOf (Transform other) => this == other || parent != null && parent.IsChildOf (other);
 	}
