@@ -109,19 +109,19 @@ public class UVPaintTests : IDisposable
 	[Fact]
 	public void RestoreRepaintsPaintedSlotsWithTheStoredOriginal ()
 	{
-		Texture2D wide = Tex (256, 128);
-		GameObject cube = Cube (0f, wide);
+		Texture2D wide = Tex (256, 128), small = Tex (64, 64);
+		GameObject cube = Cube (0f, wide, small);
 		GameObject unpainted = Cube (0f, Tex (16, 16));
 		Paint (cube);
-		Texture painted = Slot (cube, 0);
+		Texture painted = Slot (cube, 1);
 		unpainted.transform.parent = cube.transform;
 		given.Clear ();
 
 		UVPaint.Restore (cube, Spot, Quaternion.identity, Decal);
 
-		Assert.Equal ("TotalRen", Slot (cube, 0).name);
-		Assert.NotSame (painted, Slot (cube, 0));
-		Assert.Same (wide, given.Single ().GetTexture ("_OrigTex"));
+		Assert.Equal (("TotalRen", "TotalRen"), (Slot (cube, 0).name, Slot (cube, 1).name));
+		Assert.NotSame (painted, Slot (cube, 1));
+		Assert.Equal (new Texture[] { wide, small }, given.Select (m => m.GetTexture ("_OrigTex")));
 		Assert.Equal ("orig16", Slot (unpainted, 0).name);
 	}
 
