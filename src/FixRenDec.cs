@@ -18,9 +18,9 @@ namespace evteRio
 					bool flag = false;
 					for (int j = 0; j < array[i].sharedMaterials.Length; j++)
 					{
-						// A null material slot would throw here; only textures named exactly
+						// An empty material slot is skipped; only textures named exactly
 						// "TotalRen" are treated as painted.
-						if (array[i].sharedMaterials[j].mainTexture && array[i].sharedMaterials[j].mainTexture.name.Equals("TotalRen"))
+						if (array[i].sharedMaterials[j] && array[i].sharedMaterials[j].mainTexture && array[i].sharedMaterials[j].mainTexture.name.Equals("TotalRen"))
 						{
 							// The flag keeps FIX to one call per renderer even when several of its
 							// materials show the painted texture.
@@ -47,7 +47,7 @@ namespace evteRio
 					bool flag = false;
 					for (int j = 0; j < array[i].sharedMaterials.Length; j++)
 					{
-						if (array[i].sharedMaterials[j].mainTexture && array[i].sharedMaterials[j].mainTexture.name.Equals("TotalRen"))
+						if (array[i].sharedMaterials[j] && array[i].sharedMaterials[j].mainTexture && array[i].sharedMaterials[j].mainTexture.name.Equals("TotalRen"))
 						{
 							if (!flag)
 							{

@@ -57,7 +57,7 @@ newcam.cullingMask = (int)-1;
 
 RenderTexture TotalRen ;
 Plane[] planes = GeometryUtility.CalculateFrustumPlanes (newcam);
-int ignoreLayer = 32;
+int ignoreLayer = 31;
 
 Renderer[] rends = TargetGameObject.GetComponentsInChildren<Renderer> ();
 projector.gameObject.layer = 31;
@@ -191,7 +191,7 @@ QuadTransform.localScale = new Vector3 (0.6f, 0.6f, 1f);
 QuadTransform.localPosition = new Vector3 (0f, 0f, 1f);
 QuadTransform.localRotation = Quaternion.AngleAxis (0, new Vector3 (0f, 0f, 1f));
 RenderTexture Total;
-int ignoreLayer = 32; 
+int ignoreLayer = 31; 
 
 				projector.gameObject.layer = 31;
 				
@@ -256,7 +256,7 @@ int ignoreLayer = 32;
 					RenderTexture.active = null;				
 					Destroy(Total);	
 		
-				if (REN.materials [i].mainTexture.name.Equals ("TotalRen"))
+				if (REN.materials [i].mainTexture.name.Equals ("TotalRen") || REN.materials [i].mainTexture.name.Equals ("TotalFor"))
 					Destroy(REN.materials [i].mainTexture);		
 					REN.materials[i].mainTexture = Final;
 // !TwoSided	restore		
@@ -297,7 +297,7 @@ QuadTransform.localScale = new Vector3 (0.6f, 0.6f, 1f);
 QuadTransform.localPosition = new Vector3 (0f, 0f, 1f);
 QuadTransform.localRotation = Quaternion.AngleAxis (0, new Vector3 (0f, 0f, 1f));
 RenderTexture Total;
-int ignoreLayer = 32; 
+int ignoreLayer = 31; 
 RestoreContainer Restore_Container = REN.GetComponent <RestoreContainer> ();
 
 projector.gameObject.layer = 31;
@@ -371,7 +371,7 @@ if (Restore_Container != null) {
 					RenderTexture.active = null;				
 					Destroy(Total);	
 		
-				if (oldTex.name.Equals ("TotalRen"))
+				if (oldTex.name.Equals ("TotalRen") || oldTex.name.Equals ("TotalFor"))
 					Destroy (oldTex);		
 					byte[] bytes = Final.EncodeToPNG ();
 
@@ -561,7 +561,7 @@ QuadTransform.localRotation = Quaternion.AngleAxis (0, new Vector3 (0f, 0f, 1f))
 
 
 	planes = GeometryUtility.CalculateFrustumPlanes (newcam);
-	ignoreLayer= 32;
+	ignoreLayer= 31;
 
 	projector.gameObject.layer = 31;
 				
@@ -731,7 +731,7 @@ CommonSet ();
 	RestoreContainer Restore_Container = null;
 	
 				planes = GeometryUtility.CalculateFrustumPlanes (newcam);
-				ignoreLayer= 32;
+				ignoreLayer= 31;
 				
 				projector.gameObject.layer = 31;
 				
@@ -890,7 +890,7 @@ CommonSet ();
 	RestoreContainer Restore_Container = null;
 
 		planes = GeometryUtility.CalculateFrustumPlanes (newcam);
-		ignoreLayer= 32;
+		ignoreLayer= 31;
 		
 		projector.gameObject.layer = 31;		
 		Renderer[] rends = TargetGameObject.GetComponentsInChildren<Renderer> ();
@@ -1142,7 +1142,7 @@ QuadTransform.localRotation = Quaternion.AngleAxis (0, new Vector3 (0f, 0f, 1f))
 
 
 	planes = GeometryUtility.CalculateFrustumPlanes (newcam);
-	ignoreLayer= 32;
+	ignoreLayer= 31;
 
 	projector.gameObject.layer = 31;
 

@@ -194,6 +194,7 @@ public class UVPaintTests : IDisposable
 	[Fact]
 	public void FixRenDecBakesOnPauseOncePerPaint ()
 	{
+		Cube (5f).GetComponent<Renderer> ().sharedMaterials = new Material[1];
 		GameObject cube = Cube (0f, Tex (32, 32));
 		Paint (cube);
 		GameObject host = ((FixRenDec)UnityEngine.Object.FindObjectsOfType (typeof (FixRenDec)).Single ()).gameObject;
