@@ -51,9 +51,9 @@ Dec.rotation = SpotRotation;
 projector.orthographicSize = 0.3f * Size;
 projector.material = GetMaterial (false);
 projector.material.color = DecalColor;
-projector.ignoreLayers = (int)0;
+projector.ignoreLayers = 0;
 newcam.orthographicSize = projector.orthographicSize;
-newcam.cullingMask = (int)-1;
+newcam.cullingMask = -1;
 
 RenderTexture TotalRen ;
 Plane[] planes = GeometryUtility.CalculateFrustumPlanes (newcam);
@@ -179,9 +179,9 @@ Dec.forward = -Dec.forward;
 Dec.Translate ((-Dec.forward) * 0.3f, Space.World);
 projector.orthographicSize = 0.3f;
 projector.material = GetMaterial (false);
-projector.ignoreLayers =  (int)0;
+projector.ignoreLayers =  0;
 newcam.orthographicSize = projector.orthographicSize;
-newcam.cullingMask= (int)-1;
+newcam.cullingMask= -1;
 
 // The quad carries the current texture into the frame; the camera renders it with the decal
 // texture set to the "empty" resource, so the result is the texture read back into a Texture2D.
@@ -287,9 +287,9 @@ Dec.forward = -Dec.forward;
 Dec.Translate ((-Dec.forward) * 0.3f, Space.World);
 projector.orthographicSize = 0.3f;
 projector.material = GetMaterial (false);
-projector.ignoreLayers =  (int)0;
+projector.ignoreLayers =  0;
 newcam.orthographicSize = projector.orthographicSize;
-newcam.cullingMask= (int)-1;
+newcam.cullingMask= -1;
 
 QuadTransform.gameObject.SetActive (true);
 QuadTransform.parent = Dec;
@@ -355,7 +355,7 @@ if (Restore_Container != null) {
 
 					projector.material.SetTexture ("_Dec", emptyTexture);
 
-					newcam.enabled = true;;
+					newcam.enabled = true;
 					projector.enabled = true;
 
 					newcam.targetTexture = Total;	
@@ -417,7 +417,7 @@ FixRenDec.Fixed = false;
 if (fix == null) {
 fix = new GameObject ("fixalldec");
 DontDestroyOnLoad (fix);
-FixRenDec C = fix.AddComponent<FixRenDec> ();
+fix.AddComponent<FixRenDec> ();
 }
 }
 
@@ -433,14 +433,14 @@ static void Detect ()
 		Shader_Propeties = new List<string>();
 	
 		//Instantiate QuadRenderer
-		QuadRenderer = ((GameObject)GameObject.CreatePrimitive (PrimitiveType.Quad)).GetComponent<Renderer> ();
+		QuadRenderer = GameObject.CreatePrimitive (PrimitiveType.Quad).GetComponent<Renderer> ();
 		QuadRenderer.gameObject.name = "UVPaint Quad Renderer";
 		QuadRenderer.material = (Material)Resources.Load ("UNLITmat");
 		QuadTransform = QuadRenderer.GetComponent<Transform> ();
 		// The quad's collider is removed; the quad is only a render target carrier.
 		UnityEngine.Object.Destroy (QuadTransform.GetComponent<Collider> ());
 
-		IgnoreUVPaint Ignore = QuadTransform.gameObject.AddComponent<IgnoreUVPaint> ();
+		QuadTransform.gameObject.AddComponent<IgnoreUVPaint> ();
 		DontDestroyOnLoad (QuadTransform);
 		// The quad is put on layer 31 with the projector, so the camera mask always includes it
 		// while painting.
@@ -476,7 +476,7 @@ static void Detect ()
 
 		projector = Dec.gameObject.AddComponent <Projector> ();
 		projector.orthographic = true;
-		projector.farClipPlane = (float)9999;
+		projector.farClipPlane = 9999;
 
 		newcam = Dec.gameObject.AddComponent<Camera> ();
 		newcam.aspect = 1f;
@@ -671,7 +671,7 @@ QuadTransform.localRotation = Quaternion.AngleAxis (0, new Vector3 (0f, 0f, 1f))
 				
 				// The camera is turned off after each renderer and is only driven by explicit
 				// Render calls.
-				newcam.enabled = false;;
+				newcam.enabled = false;
 							rends [i].gameObject.layer = DeafaultLayer;
 				}				
 		}
@@ -1039,7 +1039,7 @@ for (int i = 0; i < RESTORE_CONTAINERS.Length; i++)
 		{
 			RenderTexture.active = (RenderTexture)CurrentTexture;
 			Texture2D CopyTex = new Texture2D (CurrentTexture.width, CurrentTexture.height);
-			CopyTex.ReadPixels (new Rect (0f, 0f, CurrentTexture.width, (float)CurrentTexture.height), 0, 0);
+			CopyTex.ReadPixels (new Rect (0f, 0f, CurrentTexture.width, CurrentTexture.height), 0, 0);
 			CopyTex.Apply ();
 			CopyTex.name = "TotalRest";
 						
@@ -1329,7 +1329,7 @@ QuadTransform.localRotation = Quaternion.AngleAxis (0, new Vector3 (0f, 0f, 1f))
 					}
 				}
 				
-				newcam.enabled = false;;
+				newcam.enabled = false;
 							rends [i].gameObject.layer = DeafaultLayer;
 				}				
 		}
