@@ -12,22 +12,22 @@ namespace evteRio
 		{
 			if (!FixRenDec.Fixed)
 			{
-				Renderer[] array = Object.FindObjectsOfType(typeof(Renderer)) as Renderer[];
-				for (int i = 0; i < array.Length; i++)
+				Renderer[] renderers = Object.FindObjectsOfType(typeof(Renderer)) as Renderer[];
+				for (int i = 0; i < renderers.Length; i++)
 				{
-					bool flag = false;
-					for (int j = 0; j < array[i].sharedMaterials.Length; j++)
+					bool fixCalled = false;
+					for (int j = 0; j < renderers[i].sharedMaterials.Length; j++)
 					{
 						// An empty material slot is skipped; only textures named exactly
 						// "TotalRen" are treated as painted.
-						if (array[i].sharedMaterials[j] && array[i].sharedMaterials[j].mainTexture && array[i].sharedMaterials[j].mainTexture.name.Equals("TotalRen"))
+						if (renderers[i].sharedMaterials[j] && renderers[i].sharedMaterials[j].mainTexture && renderers[i].sharedMaterials[j].mainTexture.name.Equals("TotalRen"))
 						{
-							// The flag keeps FIX to one call per renderer even when several of its
+							// fixCalled keeps FIX to one call per renderer even when several of its
 							// materials show the painted texture.
-							if (!flag)
+							if (!fixCalled)
 							{
-								UVPaint.FIX(array[i]);
-								flag = true;
+								UVPaint.FIX(renderers[i]);
+								fixCalled = true;
 							}
 						}
 					}
@@ -38,21 +38,21 @@ namespace evteRio
 		}
 		private void OnApplicationFocus()
 		{
-			// Same pass as on pause; both callbacks share the one flag.
+			// Same pass as on pause; both callbacks share the one Fixed flag.
 			if (!FixRenDec.Fixed)
 			{
-				Renderer[] array = Object.FindObjectsOfType(typeof(Renderer)) as Renderer[];
-				for (int i = 0; i < array.Length; i++)
+				Renderer[] renderers = Object.FindObjectsOfType(typeof(Renderer)) as Renderer[];
+				for (int i = 0; i < renderers.Length; i++)
 				{
-					bool flag = false;
-					for (int j = 0; j < array[i].sharedMaterials.Length; j++)
+					bool fixCalled = false;
+					for (int j = 0; j < renderers[i].sharedMaterials.Length; j++)
 					{
-						if (array[i].sharedMaterials[j] && array[i].sharedMaterials[j].mainTexture && array[i].sharedMaterials[j].mainTexture.name.Equals("TotalRen"))
+						if (renderers[i].sharedMaterials[j] && renderers[i].sharedMaterials[j].mainTexture && renderers[i].sharedMaterials[j].mainTexture.name.Equals("TotalRen"))
 						{
-							if (!flag)
+							if (!fixCalled)
 							{
-								UVPaint.FIX(array[i]);
-								flag = true;
+								UVPaint.FIX(renderers[i]);
+								fixCalled = true;
 							}
 						}
 					}
