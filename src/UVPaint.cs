@@ -30,7 +30,7 @@ public class UVPaint : MonoBehaviour {
 	static List <string> Shader_Propeties;
 	static RenderTexture depth_Texture;
 	static Matrix4x4 texMatrix;
-	static Texture2D ug;
+	static Texture2D falloffTexture;
 	static float Normalized_Deep_Alpha = 0.5f;
 
 	static bool ColorStarted;
@@ -469,10 +469,10 @@ static void Detect ()
 		texMatrix [2, 3] = 0.5f;
 
 		//load falloff texture
-			ug = (Texture2D)Resources.Load ("ug");
+			falloffTexture = (Texture2D)Resources.Load ("ug");
 
-			DontDestroyOnLoad (ug);
-			Shader.SetGlobalTexture ("_FalloffTex", ug);
+			DontDestroyOnLoad (falloffTexture);
+			Shader.SetGlobalTexture ("_FalloffTex", falloffTexture);
 
 		projector = Dec.gameObject.AddComponent <Projector> ();
 		projector.orthographic = true;
@@ -494,7 +494,7 @@ static void Detect ()
 
 
 	} else {
-		Shader.SetGlobalTexture ("_FalloffTex", ug);
+		Shader.SetGlobalTexture ("_FalloffTex", falloffTexture);
 	}
 
 }
