@@ -1,7 +1,8 @@
 namespace evteRio
 {
 	/// <summary>
-	/// Holds no members; it carries no options as written.
+	/// What the option calls return, so they can be passed to Create and Restore; the options
+	/// themselves live in UVPaint.
 	/// </summary>
 	public class UVPaint_Options
 	{
