@@ -33,7 +33,6 @@ public class UVPaint : MonoBehaviour {
 	static Texture2D falloffTexture;
 	static float Normalized_Deep_Alpha = 0.5f;
 
-	static bool ColorStarted;
 	static bool AlphaStarted;
 #endregion
 
@@ -1359,7 +1358,6 @@ Normalized_Alpha = 1;
 Shader_Property_Name = "_MainTex";
 Edit_As_SharedMaterial = false;
 Normalized_Deep_Alpha = 0.5f;
-ColorStarted = false;
 AlphaStarted = false;
 }
 //-------------options
@@ -1389,7 +1387,6 @@ static bool Edit_As_SharedMaterial = false;
 	/// </summary>
 	public static UVPaint_Options DecalColor (Color Value)
 	{
-		ColorStarted = true;
 		if (AlphaStarted) {
 			Value.a = Value.a * Normalized_Alpha;
 		}
